@@ -1,0 +1,62 @@
+using System;
+using UnityEngine;
+using Boo.Lang;
+using Boo.Lang.Runtime;
+
+[Serializable]
+public class AnimaPlayer : MonoBehaviour
+{
+	public float framesPerSecond;
+	public bool playing;
+	
+	private string playingAnimaName;
+	private Renderer rend;
+	
+	public AnimaPlayer()
+	{
+		framesPerSecond = 25.0f;
+		playingAnimaName = string.Empty;
+	}
+	
+	public virtual void Awake()
+	{
+		rend = ((Renderer)base.GetComponent(typeof(Renderer)));
+	}
+	
+	public virtual void Start()
+	{
+		rend.enabled = false;
+	}
+	
+	public virtual void playAnimation(object animationName)
+	{
+		Debug.Log(RuntimeServices.op_Addition("play ", animationName));
+		AssetHandler handler = AssetHandler.GetInstance();
+		object loadName = animationName;
+		if (!(animationName is string))
+		{
+			loadName = RuntimeServices.Coerce(loadName, typeof(string));
+		}
+		if (handler.LoadAnimation(((string)loadName), 374))
+		{
+			rend.enabled = true;
+		}
+		object playName = animationName;
+		if (!(animationName is string))
+		{
+			playName = RuntimeServices.Coerce(playName, typeof(string));
+		}
+		playingAnimaName = ((string)playName);
+		playing = true;
+	}
+	
+	public virtual void stopAnimation()
+	{
+		playing = false;
+		rend.enabled = false;
+	}
+	
+	public virtual void Main()
+	{
+	}
+}

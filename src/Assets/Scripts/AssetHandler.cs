@@ -1,0 +1,46 @@
+using System;
+using Boo.Lang;
+using Boo.Lang.Runtime;
+using UnityEngine;
+using UnityScript.Lang;
+
+[Serializable]
+public class AssetHandler
+{
+	[field: NonSerialized]
+	private static AssetHandler Instance;
+	
+	public AssetBundle assetBundle;
+	public UnityScript.Lang.Array frames;
+	public string loadedAnimation;
+	
+	private AssetHandler()
+	{
+		frames = new UnityScript.Lang.Array();
+		loadedAnimation = string.Empty;
+		Debug.Log("INIT AssetHandler");
+	}
+	
+	public static AssetHandler GetInstance()
+	{
+		if (RuntimeServices.EqualityOperator(Instance, null))
+		{
+			Instance = new AssetHandler();
+		}
+		return Instance;
+	}
+	
+	public virtual void UnloadAllAssets()
+	{
+		for (int i = 0; i < frames.length; i++)
+		{
+			object asset = frames[i];
+			if (!(frames[i] is UnityEngine.Object))
+			{
+				asset = RuntimeServices.Coerce(asset, typeof(UnityEngine.Object));
+			}
+			Resources.UnloadAsset(((UnityEngine.Object)asset));
+		}
+		frames.Clear();
+	}
+}
