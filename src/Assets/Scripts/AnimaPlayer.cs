@@ -28,6 +28,20 @@ public class AnimaPlayer : MonoBehaviour
 		rend.enabled = false;
 	}
 	
+	public virtual void Update()
+	{
+		UnityScript.Lang.Array frames = AssetHandler.GetInstance().frames;
+		if (playing && frames.length > 0)
+		{
+			object frame = frames[((int)(Time.time * framesPerSecond)) % frames.length];
+			if (!(frame is Texture))
+			{
+				frame = RuntimeServices.Coerce(frame, typeof(Texture));
+			}
+			rend.material.mainTexture = ((Texture)frame);
+		}
+	}
+	
 	public virtual void playAnimation(object animationName)
 	{
 		Debug.Log(RuntimeServices.op_Addition("play ", animationName));

@@ -43,4 +43,23 @@ public class AssetHandler
 		}
 		frames.Clear();
 	}
+	
+	public virtual bool LoadAnimation(string animationName, int frameCount)
+	{
+		if (animationName != loadedAnimation)
+		{
+			UnloadAllAssets();
+			loadedAnimation = animationName;
+			for (int i = 0; i < frameCount; i++)
+			{
+				UnityEngine.Object frame = assetBundle.LoadAsset(animationName + "_" + i);
+				if (frame == null)
+				{
+					break;
+				}
+				frames.Add(frame);
+			}
+		}
+		return frames.length > 0;
+	}
 }
