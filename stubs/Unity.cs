@@ -88,10 +88,15 @@ namespace UnityEngine
 
 	public static class PlayerLoop
 	{
+		static void SendToAll(string method)
+		{
+			foreach (GameObject g in GameObject.all.ToArray()) g.SendMessage(method);
+		}
+
 		public static void Start()
 		{
-			foreach (GameObject g in GameObject.all.ToArray()) g.SendMessage("Awake");
-			foreach (GameObject g in GameObject.all.ToArray()) g.SendMessage("Start");
+			SendToAll("Awake");
+			SendToAll("Start");
 		}
 
 		public static void Frame(float time)
@@ -99,7 +104,7 @@ namespace UnityEngine
 			Time.deltaTime = time - Time.time;
 			Time.time = time;
 			Time.frameCount++;
-			foreach (GameObject g in GameObject.all.ToArray()) g.SendMessage("Update");
+			SendToAll("Update");
 			Coroutine.StepAll();
 			Input.keyDown = KeyCode.None;
 		}
