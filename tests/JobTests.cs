@@ -182,6 +182,7 @@ public class JobTests
 		Run(2);
 		Assert.False(FindSceneAnimator.GetBool("error"));
 		Assert.DoesNotContain("STOP recording", Output);
+		Assert.Matches("(?s)startRecord.*stopRecord", Output);
 
 		Program.Send("MainUI recordButtonDown");
 		Run(12);

@@ -102,6 +102,12 @@ public class mainUI : MonoBehaviour
 	public virtual void recordButtonUp()
 	{
 		Debug.Log("recordButtonUp");
+		if (recordBtnDown && !isRecording)
+		{
+			AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+			activity.Call("stopRecord");
+		}
 		recordBtnDown = false;
 		if (recordTime < 1)
 		{
