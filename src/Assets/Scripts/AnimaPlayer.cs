@@ -55,12 +55,7 @@ public class AnimaPlayer : MonoBehaviour
 		{
 			rend.enabled = true;
 		}
-		object playName = animationName;
-		if (!(animationName is string))
-		{
-			playName = RuntimeServices.Coerce(playName, typeof(string));
-		}
-		playingAnimaName = ((string)playName);
+		playingAnimaName = (string)loadName;
 		playing = true;
 	}
 	

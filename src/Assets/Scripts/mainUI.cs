@@ -44,7 +44,7 @@ public class mainUI : MonoBehaviour
 	
 	public virtual void Start()
 	{
-		barRect = ((RectTransform)((RectTransform)progressBar.GetComponent(typeof(RectTransform))));
+		barRect = (RectTransform)progressBar.GetComponent(typeof(RectTransform));
 	}
 	
 	public virtual void Update()
@@ -209,9 +209,8 @@ public class mainUI : MonoBehaviour
 	
 	public virtual string GetVideoPath()
 	{
-		string path = string.Empty;
 		string startPath = new DirectoryInfo(Application.temporaryCachePath).FullName;
-		path = RuntimeServices.op_Addition(startPath, "/sessions");
+		string path = RuntimeServices.op_Addition(startPath, "/sessions");
 		FileInfo[] files = new DirectoryInfo(path).GetFiles("*.mp4", SearchOption.AllDirectories);
 		string filePath = string.Empty;
 		for (int i = 0; i < files.Length; i += 1)

@@ -36,7 +36,7 @@ public class sceneController : MonoBehaviour
 		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		activity.Call("unityReady");
-		barRect = ((RectTransform)((RectTransform)dlProgressBar.GetComponent(typeof(RectTransform))));
+		barRect = (RectTransform)dlProgressBar.GetComponent(typeof(RectTransform));
 		StartCoroutine(DownloadAssetBundle());
 	}
 	
@@ -123,8 +123,7 @@ public class sceneController : MonoBehaviour
 	
 	public virtual IEnumerator DownloadBundle()
 	{
-		string url = string.Empty;
-		url = "https://bundles.example/api/bundles/animabundle.android";
+		string url = "https://bundles.example/api/bundles/animabundle.android";
 		download = WWW.LoadFromCacheOrDownload(url, 0);
 		while (!download.isDone)
 		{
