@@ -6,9 +6,7 @@ namespace Boo.Lang.Runtime
 {
 	public static class RuntimeServices
 	{
-		public static string op_Addition(object left, object right) => string.Concat(left, right);
 		public static object Coerce(object value, Type type) => Convert.ChangeType(value, type);
-		public static bool EqualityOperator(object left, object right) => Equals(left, right);
 	}
 }
 

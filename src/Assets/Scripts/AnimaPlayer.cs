@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang;
 using Boo.Lang.Runtime;
 
 [Serializable]
@@ -33,18 +32,13 @@ public class AnimaPlayer : MonoBehaviour
 		UnityScript.Lang.Array frames = AssetHandler.GetInstance().frames;
 		if (playing && frames.length > 0)
 		{
-			object frame = frames[((int)(Time.time * framesPerSecond)) % frames.length];
-			if (!(frame is Texture))
-			{
-				frame = RuntimeServices.Coerce(frame, typeof(Texture));
-			}
-			rend.material.mainTexture = ((Texture)frame);
+			rend.material.mainTexture = (Texture)frames[(int)(Time.time * framesPerSecond) % frames.length];
 		}
 	}
 	
 	public virtual void playAnimation(object animationName)
 	{
-		Debug.Log(RuntimeServices.op_Addition("play ", animationName));
+		Debug.Log("play " + animationName);
 		AssetHandler handler = AssetHandler.GetInstance();
 		object loadName = animationName;
 		if (!(animationName is string))

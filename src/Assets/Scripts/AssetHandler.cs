@@ -1,13 +1,9 @@
 using System;
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class AssetHandler
 {
-	[field: NonSerialized]
 	private static AssetHandler Instance;
 	
 	public AssetBundle assetBundle;
@@ -23,7 +19,7 @@ public class AssetHandler
 	
 	public static AssetHandler GetInstance()
 	{
-		if (RuntimeServices.EqualityOperator(Instance, null))
+		if (Instance == null)
 		{
 			Instance = new AssetHandler();
 		}
@@ -34,12 +30,7 @@ public class AssetHandler
 	{
 		for (int i = 0; i < frames.length; i++)
 		{
-			object asset = frames[i];
-			if (!(frames[i] is UnityEngine.Object))
-			{
-				asset = RuntimeServices.Coerce(asset, typeof(UnityEngine.Object));
-			}
-			Resources.UnloadAsset(((UnityEngine.Object)asset));
+			Resources.UnloadAsset((UnityEngine.Object)frames[i]);
 		}
 		frames.Clear();
 	}

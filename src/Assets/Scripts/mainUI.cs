@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -201,7 +200,7 @@ public class mainUI : MonoBehaviour
 	public virtual void previewVideo()
 	{
 		string file = GetVideoPath();
-		Debug.Log(RuntimeServices.op_Addition("VIDEO PATH: ", file));
+		Debug.Log("VIDEO PATH: " + file);
 		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		activity.Call("previewVideo", file);
@@ -210,12 +209,12 @@ public class mainUI : MonoBehaviour
 	public virtual string GetVideoPath()
 	{
 		string startPath = new DirectoryInfo(Application.temporaryCachePath).FullName;
-		string path = RuntimeServices.op_Addition(startPath, "/sessions");
+		string path = startPath + "/sessions";
 		FileInfo[] files = new DirectoryInfo(path).GetFiles("*.mp4", SearchOption.AllDirectories);
 		string filePath = string.Empty;
 		for (int i = 0; i < files.Length; i += 1)
 		{
-			filePath = RuntimeServices.op_Addition("file://", files[i].FullName);
+			filePath = "file://" + files[i].FullName;
 			break;
 		}
 		return filePath;

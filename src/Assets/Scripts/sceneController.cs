@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using Boo.Lang;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityScript.Lang;
 
 [Serializable]
 public class sceneController : MonoBehaviour
