@@ -58,8 +58,4 @@ public class AnimaPlayer : MonoBehaviour
 		playing = false;
 		rend.enabled = false;
 	}
-	
-	public virtual void Main()
-	{
-	}
 }

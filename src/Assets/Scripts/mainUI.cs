@@ -219,8 +219,4 @@ public class mainUI : MonoBehaviour
 		}
 		return filePath;
 	}
-	
-	public virtual void Main()
-	{
-	}
 }

@@ -129,8 +129,4 @@ public class sceneController : MonoBehaviour
 		}
 		yield return download;
 	}
-	
-	public virtual void Main()
-	{
-	}
 }
