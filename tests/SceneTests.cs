@@ -10,13 +10,13 @@ using Xunit;
 
 // Each test builds the example's scene, sends it lines as the program does and steps frames in simulated time.
 // The bundle comes from a server on this machine that sends it in two halves, so the download bar can be seen.
-public class JobTests
+public class SceneTests
 {
 	const string Server = "http://127.0.0.1:18642";
 	static readonly string Root = Path.Combine(AppContext.BaseDirectory, "../../../../stubs/server");
 	readonly StringWriter output = new StringWriter();
 
-	static JobTests()
+	static SceneTests()
 	{
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add(Server + "/");
@@ -37,7 +37,7 @@ public class JobTests
 		});
 	}
 
-	public JobTests()
+	public SceneTests()
 	{
 		Console.SetOut(output);
 		GameObject.all.Clear();
