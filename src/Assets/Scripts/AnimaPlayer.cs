@@ -19,7 +19,7 @@ public class AnimaPlayer : MonoBehaviour
 	
 	public virtual void Awake()
 	{
-		rend = ((Renderer)base.GetComponent(typeof(Renderer)));
+		rend = (Renderer)GetComponent(typeof(Renderer));
 	}
 	
 	public virtual void Start()
@@ -45,7 +45,7 @@ public class AnimaPlayer : MonoBehaviour
 		{
 			loadName = RuntimeServices.Coerce(loadName, typeof(string));
 		}
-		if (handler.LoadAnimation(((string)loadName), 374))
+		if (handler.LoadAnimation((string)loadName, 374))
 		{
 			rend.enabled = true;
 		}

@@ -146,7 +146,7 @@ public class mainUI : MonoBehaviour
 		{
 			isRecording = false;
 			print("STOP recording");
-			StartCoroutine(blockUI(((int)blockUiTime)));
+			StartCoroutine(blockUI((int)blockUiTime));
 			AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 			activity.Call("stopRecord");
